@@ -18,6 +18,7 @@ public class DownloadScript : MonoBehaviour
     public float[] CommanderChances = new float[3];
     public float[] DefeatedCommanderChances = new float[3];
     public float[] MoralePenalty = new float[3];
+    public string sheetsUrl = "https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID/values/"; //spreadsheet address up to values/
 
     void Start()
     {
@@ -29,7 +30,7 @@ public class DownloadScript : MonoBehaviour
 
     IEnumerator ObtainSheetData()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID/values/Units?key=YOUR_API_KEY");
+        UnityWebRequest www = UnityWebRequest.Get(sheetsUrl + "Units?key=YOUR_API_KEY");
         yield return www.SendWebRequest();
         if (www.error == null)
         {
@@ -49,7 +50,7 @@ public class DownloadScript : MonoBehaviour
 
     IEnumerator ObtainLandBattleInfo()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID/values/Land%20Battle%20Info?key=YOUR_API_KEY");
+        UnityWebRequest www = UnityWebRequest.Get(sheetsUrl + "Land%20Battle%20Info?key=YOUR_API_KEY");
         yield return www.SendWebRequest();
         if (www.error == null)
         {
@@ -67,7 +68,7 @@ public class DownloadScript : MonoBehaviour
 
     IEnumerator ObtainSeaBattleInfo()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://sheets.googleapis.com/v4/spreadsheets/YOUR_SPREADSHEET_ID/values/Naval?key=YOUR_API_KEY");
+        UnityWebRequest www = UnityWebRequest.Get(sheetsUrl + "Naval?key=YOUR_API_KEY");
         yield return www.SendWebRequest();
         if (www.error == null)
         {
