@@ -41,7 +41,7 @@ public class TerrainStats : MonoBehaviour
 
     /// <summary>
     /// Turns text such as "+15%" into 0.15 and text without a plus into a negative fraction. The
-    /// substring length is the index of '%' minus 2, so the sign must be the first character. For
+    /// substring length is the index of '%' minus 1, so the sign must be the first character. For
     /// "+15%" that gives start 1 and length 2, which reads "15".
     /// </summary>
     public float StringToFloat(string s)
@@ -49,11 +49,11 @@ public class TerrainStats : MonoBehaviour
         float f;
         if (s.Contains("+"))
         {
-            f = float.Parse((s.Substring(s.IndexOf('+') + 1, s.IndexOf('%')-2)).Replace(" ", "")) / 100.0f;
+            f = float.Parse((s.Substring(s.IndexOf('+') + 1, s.IndexOf('%')-1)).Replace(" ", "")) / 100.0f;
         }
         else
         {
-            f = -1 * float.Parse(s.Substring(s.IndexOf('-') + 1, s.IndexOf('%') - 2).Replace(" ", "")) / 100.0f;
+            f = -1 * float.Parse(s.Substring(s.IndexOf('-') + 1, s.IndexOf('%') - 1).Replace(" ", "")) / 100.0f;
         }
         return f;
     }
