@@ -39,7 +39,7 @@ public static class Scene
         return Capture(() =>
         {
             Host.Begin();
-            Send(lines);
+            Array.ForEach(lines, Host.Send);
         });
     }
 
