@@ -400,8 +400,7 @@ public class DamageCalculations : MonoBehaviour
         {
             if (pos < quantitiesRed.Count)
             {
-                // Defence here is always taken with phase 0 stats, whatever phase is passed in.
-                quantityDied = (int)Mathf.Round(damage * (RDamages[phase, pos] / 100) / (ApplyDefenseStats(0, RedUnits[pos], true))); //Corrected for being in their own phases, calculated for specific phase
+                quantityDied = (int)Mathf.Round(damage * (RDamages[phase, pos] / 100) / (ApplyDefenseStats(phase, RedUnits[pos], true))); //Corrected for being in their own phases, calculated for specific phase
                 quantitiesRed[pos] -= quantityDied;
                 redCasualties += quantityDied;
                 // Deaths beyond the slot's head count are taken back out of the casualty total.
@@ -414,7 +413,7 @@ public class DamageCalculations : MonoBehaviour
                     // The carried damage uses this slot's share and defence to convert back. The
                     // next slot then applies its own share. When pos reaches the end of the list,
                     // the surplus is dropped.
-                    DealDamage(true, Mathf.Abs(quantitiesRed[pos]) * ApplyDefenseStats(0, RedUnits[pos], true) * 100 / RDamages[phase, pos], pos + 1, phase);
+                    DealDamage(true, Mathf.Abs(quantitiesRed[pos]) * ApplyDefenseStats(phase, RedUnits[pos], true) * 100 / RDamages[phase, pos], pos + 1, phase);
                     quantitiesRed[pos] = 0;
                 }
             }
@@ -423,13 +422,13 @@ public class DamageCalculations : MonoBehaviour
         {
             if (pos < quantitiesBlue.Count)
             {
-                quantityDied = (int)Mathf.Round(damage * (BDamages[phase, pos] / 100) / (ApplyDefenseStats(0, BlueUnits[pos], true))); //Corrected for being in their own phases, calculated for specific phase
+                quantityDied = (int)Mathf.Round(damage * (BDamages[phase, pos] / 100) / (ApplyDefenseStats(phase, BlueUnits[pos], false))); //Corrected for being in their own phases, calculated for specific phase
                 quantitiesBlue[pos] -= quantityDied;
                 blueCasualties += quantityDied;
                 if (quantitiesBlue[pos] < 0)
                 {
                     blueCasualties -= Mathf.Abs(quantitiesBlue[pos]);
-                    DealDamage(false, Mathf.Abs(quantitiesBlue[pos]) * ApplyDefenseStats(0, BlueUnits[pos], true) * 100 / BDamages[phase, pos], pos + 1, phase);
+                    DealDamage(false, Mathf.Abs(quantitiesBlue[pos]) * ApplyDefenseStats(phase, BlueUnits[pos], false) * 100 / BDamages[phase, pos], pos + 1, phase);
                     quantitiesBlue[pos] = 0;
                 }
             }
@@ -729,9 +728,7 @@ public class DamageCalculations : MonoBehaviour
                     {
                         if (quantitiesRed[RedUnits.IndexOf(ds.statList[15])] < 300)
                         {
-                            // When red has the statList[15] unit, the chance of red's commander
-                            // being wounded in melee is four times the base chance.
-                            if (Random.Range(0f, 100) < 4 * cProbabilities[0] * bCommander[0])
+                            if (Random.Range(0f, 100) < cProbabilities[0] * bCommander[0])
                             {
                                 redOut += "Commander Wounded";
                                 rc = false;
@@ -752,7 +749,7 @@ public class DamageCalculations : MonoBehaviour
                         }
                         else
                         {
-                            if (Random.Range(0f, 100) < 4 * cProbabilities[0] * bCommander[0])
+                            if (Random.Range(0f, 100) < cProbabilities[0] * bCommander[0])
                             {
                                 redOut += "Commander Wounded";
                                 rc = false;
