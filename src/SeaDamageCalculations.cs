@@ -51,11 +51,10 @@ public class SeaDamageCalculations : MonoBehaviour
             MPenalty[i] = MPenalty[i] / 1000f;
         }
 
-        // Both sides read the same array reference, so phase bonuses are shared; rows are phase 0
-        // skirmish, 1 melee, 2 pursuit, odd columns attack and even columns defense per troop
-        // type.
+        // Red reads UStats and blue UStats1; rows are phase 0 skirmish, 1 melee, 2 pursuit, odd
+        // columns attack and even columns defense per troop type.
         phaseStats = ttsm.UStats;
-        bphaseStats = ttsm.UStats;
+        bphaseStats = ttsm.UStats1;
 
         float tQuantities = 0;
         // Only RedAUI[0].NumOfShips is summed, so element 0 holds the ship counts for all three
@@ -1078,9 +1077,10 @@ public class SeaDamageCalculations : MonoBehaviour
             }
 
             // Overkill on one unit carries to the next unit in list order as leakage, converted
-            // back into damage using the overkilled unit's defense; a unit with no overkill does
-            // not reset leakage, so it can carry further.
+            // back into damage using the overkilled unit's defense; once applied it is reset, so it
+            // reaches the next unit only.
             b.quantity -= (int)((damage * b.DamageProportion + leakage) / (b.Defense * (1f + bonus)));
+            leakage = 0f;
             if(b.quantity < 0)
             {
                 leakage = Mathf.Abs(b.quantity) * (b.Defense * (1f + bonus));
@@ -1129,6 +1129,7 @@ public class SeaDamageCalculations : MonoBehaviour
             }
 
             b.quantity -= (int)((damage * b.DamageProportion + leakage) / (b.Defense * (1f + bonus)));
+            leakage = 0f;
             if(b.quantity < 0)
             {
                 leakage = Mathf.Abs(b.quantity) * (b.Defense * (1f + bonus));
