@@ -3,7 +3,9 @@
 # input, and stops the server when the example ends.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build BattleCalculator.slnx -nologo -v q -clp:NoSummary >&2
+for project in stubs/SheetsServer example; do
+    log=$(dotnet build "$project" -nologo -v q 2>&1) || { echo "$log" >&2; exit 1; }
+done
 port=${SHEETS_PORT:-5055}
 dotnet stubs/SheetsServer/bin/Debug/net10.0/SheetsServer.dll "$port" >/dev/null &
 server=$!
