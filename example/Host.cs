@@ -133,15 +133,9 @@ public static class Host
         return ds;
     }
 
-    /// <summary>Prefabs sit under an inactive holder, so they never start and are never found.</summary>
-    static GameObject Prefab(GameObject prefabs, string name)
-    {
-        return Make(name, prefabs);
-    }
-
     static GameObject UnitRow(GameObject prefabs, string name, bool two)
     {
-        GameObject row = Prefab(prefabs, name);
+        GameObject row = Make(name, prefabs);
         row.AddComponent<InputManager>().two = two;
         return row;
     }
@@ -197,7 +191,7 @@ public static class Host
 
     static GameObject DamageRow(GameObject prefabs, string name, bool red)
     {
-        GameObject row = Prefab(prefabs, name);
+        GameObject row = Make(name, prefabs);
         row.AddComponent<DamageInputManager>().Red = red;
         Make("Label", row).AddComponent<Text>();
         return row;
@@ -208,6 +202,7 @@ public static class Host
         panel.AddComponent<UiSwapper>().swapTargets = targets;
     }
 
+    /// <summary>Prefabs sit under an inactive holder, so they never start and are never found.</summary>
     static void BuildLand()
     {
         GameObject prefabs = Make("Prefabs", null, false);
@@ -248,9 +243,9 @@ public static class Host
         OutputFormatter of = Make("Output", output).AddComponent<OutputFormatter>();
         dc.of = of;
         of.dc = dc;
-        of.rTextTemplate = Prefab(prefabs, "RedReport");
+        of.rTextTemplate = Make("RedReport", prefabs);
         of.rTextTemplate.AddComponent<Text>();
-        of.bTextTemplate = Prefab(prefabs, "BlueReport");
+        of.bTextTemplate = Make("BlueReport", prefabs);
         of.bTextTemplate.AddComponent<Text>();
         of.redSpot = Make("RedSpot", of.gameObject).transform;
         of.blueSpot = Make("BlueSpot", of.gameObject).transform;

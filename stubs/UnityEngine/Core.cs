@@ -24,7 +24,8 @@ namespace UnityEngine
 
         static GameObject Copy(GameObject original, Transform parent, string name)
         {
-            GameObject copy = new GameObject(name) { activeSelf = original.activeSelf };
+            GameObject copy = new GameObject(name);
+            copy.SetActive(original.activeSelf);
             copy.transform.parent = parent;
             copy.transform.position = original.transform.position;
             copy.transform.rotation = original.transform.rotation;
@@ -65,7 +66,7 @@ namespace UnityEngine
         public static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         internal bool destroyed;
-        public bool activeSelf = true;
+        public bool activeSelf { get; private set; } = true;
         public Transform transform;
 
         public GameObject(string name)
