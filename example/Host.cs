@@ -58,9 +58,9 @@ public static class Host
     static void Event(string[] words)
     {
         string[] target = words[0].Split('#');
-        int k = target.Length > 1 ? int.Parse(target[1]) : 0;
+        int k = 0;
         List<GameObject> found = GameObject.all.FindAll(g => g.activeInHierarchy && g.name.Replace("(Clone)", "") == target[0]);
-        if (k >= found.Count || words.Length < 2)
+        if (target.Length > 1 && !int.TryParse(target[1], out k) || k < 0 || k >= found.Count || words.Length < 2)
         {
             Console.WriteLine("Not on screen: " + words[0]);
             return;
