@@ -133,9 +133,9 @@ public static class Host
         return ds;
     }
 
-    static GameObject UnitRow(GameObject prefabs, string name, bool two)
+    static GameObject UnitRow(GameObject parent, string name, bool two)
     {
-        GameObject row = Make(name, prefabs);
+        GameObject row = Make(name, parent);
         row.AddComponent<InputManager>().two = two;
         return row;
     }
@@ -145,10 +145,8 @@ public static class Host
     {
         AddUnitInput add = Make("AddUnit" + n, panel).AddComponent<AddUnitInput>();
         Make("RemoveUnit" + n, panel).AddComponent<AddUnitInput>().a = add;
-        GameObject first = Make(prefab.name, panel);
-        first.AddComponent<InputManager>().two = n == "2";
         add.prefab = prefab;
-        add.first = first;
+        add.first = UnitRow(panel, prefab.name, n == "2");
         add.limit = limit;
         return add;
     }
