@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static class Host
 {
     public static string sheetsUrl = Environment.GetEnvironmentVariable("SHEETS_URL") ?? "http://127.0.0.1:5055/v4/spreadsheets/YOUR_SPREADSHEET_ID/values/";
-    static Dictionary<Text, string> shown = new Dictionary<Text, string>();
+    static Dictionary<Component, string> shown = new Dictionary<Component, string>();
     static string clipboard;
     static readonly string[] classes = { "Spearmen", "AssaultTroops", "LightInfantry", "Bowmen", "Cavalry" };
 
@@ -93,15 +93,22 @@ public static class Host
         {
             GameObject.Step();
         }
-        Dictionary<Text, string> now = new Dictionary<Text, string>();
+        Dictionary<Component, string> now = new Dictionary<Component, string>();
         foreach (GameObject g in GameObject.all)
         {
+            if (!g.activeInHierarchy) continue;
             Text t = g.GetComponent<Text>();
-            if (t == null || !g.activeInHierarchy) continue;
-            now[t] = t.text;
-            if (!shown.TryGetValue(t, out string old) || old != t.text)
+            InputField f = g.GetComponent<InputField>();
+            Dropdown d = g.GetComponent<Dropdown>();
+            if (t != null) now[t] = t.text;
+            if (f != null) now[f] = f.text;
+            if (d != null) now[d] = string.Join(" | ", d.options.Select(o => o.text));
+        }
+        foreach (KeyValuePair<Component, string> c in now)
+        {
+            if (!shown.TryGetValue(c.Key, out string old) || old != c.Value)
             {
-                Console.WriteLine("[" + g.name + "] " + t.text);
+                Console.WriteLine("[" + c.Key.gameObject.name + "] " + c.Value);
             }
         }
         shown = now;
