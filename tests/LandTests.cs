@@ -12,18 +12,6 @@ using Xunit;
 /// </summary>
 public class LandTests
 {
-    static IEnumerable<string> Army(string side, string morale, params int[] units)
-    {
-        string n = side == "Red" ? "1" : "2";
-        for (int k = 0; k < units.Length / 2; k++)
-        {
-            if (k > 0) yield return "AddUnit" + n + " AddInput";
-            yield return side + "Row#" + k + " SetType " + units[2 * k];
-            yield return side + "Row#" + k + " SetQuantity " + units[2 * k + 1];
-        }
-        yield return "AddUnit" + n + " SetMoraleMultiplier " + morale;
-    }
-
     /// <summary>Rounds of skirmish, melee and pursuit, then any other stats lines, then setUp.</summary>
     static IEnumerable<string> Stats(int skirmish, int melee, int pursuit, params string[] more)
         => new[] { "ArmyPanel swap 0", "Stats SetTerrain 4", "Stats Rounds " + skirmish, "Stats Select 1", "Stats Rounds " + melee, "Stats Select 2", "Stats Rounds " + pursuit }
@@ -54,7 +42,7 @@ public class LandTests
     ///   163 over, carried as 163*5*100/50 = 1630 damage, 163 deaths on 99 Oathsworn: blue is wiped out.
     /// Pages: prebattle, skirmish, melee, pursuit and the conclusion.
     /// </summary>
-    static DamageCalculations MainBattle() => Battle(Army("Red", "2", 3, 600, 7, 400), Army("Blue", "2", 8, 300, 9, 300),
+    static DamageCalculations MainBattle() => Battle(Scene.Army("Red", "2", 3, 600, 7, 400), Scene.Army("Blue", "2", 8, 300, 9, 300),
         Stats(1, 1, 1), Shares(0, "10 10", "10 10"), Shares(1, "10 10", "20 20"), Shares(2, "50 50", "50 50"));
 
     [Fact]
@@ -91,7 +79,7 @@ public class LandTests
     [Fact]
     public void SetUpLabelsTheSharesAndTypedValuesReachTheArrays()
     {
-        string output = Scene.Run(new[] { "Menu ChangeScene 1" }.Concat(Army("Red", "1", 3, 600, 7, 400)).Concat(Army("Blue", "1", 8, 300, 9, 300))
+        string output = Scene.Run(new[] { "Menu ChangeScene 1" }.Concat(Scene.Army("Red", "1", 3, 600, 7, 400)).Concat(Scene.Army("Blue", "1", 8, 300, 9, 300))
             .Concat(Stats(1, 1, 1)).Concat(new[] { "Damage Select 1", "RedDamage#1 insert 35", "BlueDamage#0 insert 20", "BlueDamage#0 insert", "BlueCommander#2 InsertCommander 1.5", "RedCommander#0 InsertCommander 2", "RedCommander#0 InsertCommander" }).ToArray());
         DamageInput di = Scene.Get<DamageInput>("Damage");
         Assert.Contains("[Label] Retainers(60%)\n[Label] Thegns(40%)\n[Label] Wounded Multiplier", output);
@@ -139,7 +127,7 @@ public class LandTests
     [Fact]
     public void SurplusDeathsCarryToTheNextSlotAndCountOnce()
     {
-        DamageCalculations dc = Battle(Army("Red", "1", 3, 600, 7, 400), Army("Blue", "10", 0, 50, 8, 300), Stats(1, 0, 0), Shares(0, "10 20", "10 10"));
+        DamageCalculations dc = Battle(Scene.Army("Red", "1", 3, 600, 7, 400), Scene.Army("Blue", "10", 0, 50, 8, 300), Stats(1, 0, 0), Shares(0, "10 20", "10 10"));
         Assert.Equal(new[] { 0, 168 }, dc.quantitiesBlue);
         Assert.Equal(17540f, dc.bMorale);
     }
@@ -151,7 +139,7 @@ public class LandTests
     [Fact]
     public void BluesDefenceComesFromBluesGridForThePhase()
     {
-        DamageCalculations dc = Battle(Army("Red", "1", 3, 600), Army("Blue", "1", 9, 300), Stats(0, 1, 0, "Stats Select 1", "Stats SDefense1 100"), Shares(1, "10", "10"));
+        DamageCalculations dc = Battle(Scene.Army("Red", "1", 3, 600), Scene.Army("Blue", "1", 9, 300), Stats(0, 1, 0, "Stats Select 1", "Stats SDefense1 100"), Shares(1, "10", "10"));
         Assert.Equal(282, dc.quantitiesBlue[0]);
     }
 
@@ -162,7 +150,7 @@ public class LandTests
     [Fact]
     public void ACommanderLossLowersMoraleByTheSheetsPenalty()
     {
-        DamageCalculations dc = Battle(Army("Red", "1", 3, 600), Army("Blue", "1", 9, 300), Stats(1, 0, 0), Shares(0, "10", "10"), new[] { "BlueCommander#0 InsertCommander 20" });
+        DamageCalculations dc = Battle(Scene.Army("Red", "1", 3, 600), Scene.Army("Blue", "1", 9, 300), Stats(1, 0, 0), Shares(0, "10", "10"), new[] { "BlueCommander#0 InsertCommander 20" });
         Assert.Contains("Commander Wounded", dc.redOutput[1]);
         Assert.Equal(1500f, dc.rMorale);
     }
@@ -175,7 +163,7 @@ public class LandTests
     public void RedsMeleeWoundChanceEqualsBlues()
     {
         Random.InitState(0);
-        DamageCalculations dc = Battle(Army("Red", "10", 15, 300), Army("Blue", "10", 15, 300), Stats(0, 1, 0), Shares(1, "1", "1"),
+        DamageCalculations dc = Battle(Scene.Army("Red", "10", 15, 300), Scene.Army("Blue", "10", 15, 300), Stats(0, 1, 0), Shares(1, "1", "1"),
             new[] { "RedCommander#0 InsertCommander 2.5", "BlueCommander#0 InsertCommander 2.5" });
         Assert.DoesNotContain("Commander", dc.redOutput[1]);
         Assert.DoesNotContain("Commander", dc.blueOutput[1]);
@@ -188,7 +176,7 @@ public class LandTests
     [Fact]
     public void ASideBrokenInTheSkirmishSkipsMeleeAndIsPursued()
     {
-        DamageCalculations dc = Battle(Army("Red", "1", 3, 600, 7, 400), Army("Blue", "1", 8, 300, 9, 300), Stats(2, 1, 1),
+        DamageCalculations dc = Battle(Scene.Army("Red", "1", 3, 600, 7, 400), Scene.Army("Blue", "1", 8, 300, 9, 300), Stats(2, 1, 1),
             Shares(0, "10 10", "10 10"), Shares(1, "10 10", "10 10"), Shares(2, "10 10", "10 10"));
         Assert.Equal(4, dc.redOutput.Count);
         Assert.StartsWith("Phase: Retreat/Pursuit", dc.redOutput[2]);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -47,6 +48,19 @@ public static class Scene
     {
         PlayerPrefs.path = Path.GetTempFileName();
         File.Delete(PlayerPrefs.path);
+    }
+
+    /// <summary>One side's rows as type, quantity pairs, a row added before each after the first, then its morale multiplier.</summary>
+    public static IEnumerable<string> Army(string side, string morale, params int[] units)
+    {
+        string n = side == "Red" ? "1" : "2";
+        for (int k = 0; k < units.Length / 2; k++)
+        {
+            if (k > 0) yield return "AddUnit" + n + " AddInput";
+            yield return side + "Row#" + k + " SetType " + units[2 * k];
+            yield return side + "Row#" + k + " SetQuantity " + units[2 * k + 1];
+        }
+        yield return "AddUnit" + n + " SetMoraleMultiplier " + morale;
     }
 
     public static string Send(params string[] lines) => Capture(() => Array.ForEach(lines, Host.Send));

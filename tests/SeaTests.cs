@@ -16,17 +16,7 @@ public class SeaTests
 
     /// <summary>Rows on one boat type's panel: type, quantity pairs.</summary>
     static IEnumerable<string> Boat(int boat, string side, string morale, params int[] units)
-    {
-        string n = side == "Red" ? "1" : "2";
-        yield return "Boats Select " + boat;
-        for (int k = 0; k < units.Length / 2; k++)
-        {
-            if (k > 0) yield return "AddUnit" + n + " AddInput";
-            yield return side + "Row#" + k + " SetType " + units[2 * k];
-            yield return side + "Row#" + k + " SetQuantity " + units[2 * k + 1];
-        }
-        yield return "AddUnit" + n + " SetMoraleMultiplier " + morale;
-    }
+        => new[] { "Boats Select " + boat }.Concat(Scene.Army(side, morale, units));
 
     static IEnumerable<string> Ships(string side, params int[] ships)
         => new[] { "Boats Select 0" }.Concat(ships.Select((s, k) => "AddUnit" + (side == "Red" ? "1" : "2") + " SetShip" + (k + 1) + " " + s));
