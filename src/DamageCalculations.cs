@@ -50,22 +50,23 @@ public class DamageCalculations : MonoBehaviour
 
     public void LoadData()
     {
-        // The divide below works on whatever array ds.MoralePenalty refers to, because MPenalty is
-        // assigned that same array and not a copy.
-        MPenalty = ds.MoralePenalty;
+        // The divide below works on a copy, so ds.MoralePenalty keeps the sheet's values for the
+        // next battle.
+        MPenalty = (float[])ds.MoralePenalty.Clone();
         // A value stored as -200 becomes -0.2. Later morale is multiplied by (1 + MPenalty[k]), so
         // -0.2 leaves 80% of the morale.
         for (int i = 0; i < MPenalty.Length; i++) //Converting from base 1000 to weird percent
         {
             MPenalty[i] = MPenalty[i] / 1000;
         }
-        // Copied with ToArray before the battle starts. quantitiesRed is assigned
-        // auiRed.quantities itself below, so DealDamage changes that list in place. Only this
-        // array keeps the opening counts for Conclude.
+        // Copied with ToArray before the battle starts, for Conclude. quantitiesRed gets its own
+        // copy of auiRed.quantities below, which DealDamage changes in place.
         StartingQuantitiesRed = auiRed.quantities.ToArray();
         StartingQuantitiesBlue = auiBlue.quantities.ToArray();
         quantitiesBlue.Clear();
         quantitiesRed.Clear();
+        redOutput.Clear();
+        blueOutput.Clear();
         rcommand = 0;
         bcommand = 0;
         rMorale = 0;
@@ -75,7 +76,7 @@ public class DamageCalculations : MonoBehaviour
         // Each entry in types adds every stat whose UnitName matches it. RedUnits[i] only lines up
         // with quantitiesRed[i] when each name matches exactly one stat.
         List<UnitStats> units = ds.statList;
-        quantitiesRed = auiRed.quantities;
+        quantitiesRed = new List<int>(auiRed.quantities);
         foreach (string s in auiRed.types)
         {
             foreach (UnitStats u in units)
@@ -87,7 +88,7 @@ public class DamageCalculations : MonoBehaviour
             }
         }
         rcommand = auiRed.CommandStat;
-        quantitiesBlue = auiBlue.quantities;
+        quantitiesBlue = new List<int>(auiBlue.quantities);
         foreach (string s in auiBlue.types)
         {
             foreach (UnitStats u in units)
@@ -500,7 +501,7 @@ public class DamageCalculations : MonoBehaviour
             // scaled by bowmenModifier.
             if (rc)
             {
-                bCommander = bCommander1;
+                bCommander = (float[])bCommander1.Clone();
                 if (BlueUnits.Contains(ds.statList[17]))
                 {
                     if (quantitiesBlue[BlueUnits.IndexOf(ds.statList[17])] >= 300)
@@ -570,7 +571,7 @@ public class DamageCalculations : MonoBehaviour
             }
             if (bc)
             {
-                rCommander = rCommander1;
+                rCommander = (float[])rCommander1.Clone();
                 if (RedUnits.Contains(ds.statList[17]))
                 {
                     if (quantitiesRed[RedUnits.IndexOf(ds.statList[17])] >= 300)
@@ -716,7 +717,7 @@ public class DamageCalculations : MonoBehaviour
                 }
                 if (rc)
                 {
-                    bCommander = bCommander1;
+                    bCommander = (float[])bCommander1.Clone();
                     if (BlueUnits.Contains(ds.statList[17]))
                     {
                         if (quantitiesBlue[BlueUnits.IndexOf(ds.statList[17])] >= 300)
@@ -781,7 +782,7 @@ public class DamageCalculations : MonoBehaviour
                 }
                 if (bc)
                 {
-                    rCommander = rCommander1;
+                    rCommander = (float[])rCommander1.Clone();
                     if (RedUnits.Contains(ds.statList[17]))
                     {
                         if (quantitiesRed[RedUnits.IndexOf(ds.statList[17])] >= 300)
@@ -898,7 +899,7 @@ public class DamageCalculations : MonoBehaviour
                 }
                 if (rc)
                 {
-                    bCommander = bCommander1;
+                    bCommander = (float[])bCommander1.Clone();
                     if (BlueUnits.Contains(ds.statList[17]))
                     {
                         if (quantitiesBlue[BlueUnits.IndexOf(ds.statList[17])] >= 300)
@@ -1008,7 +1009,7 @@ public class DamageCalculations : MonoBehaviour
                 }
                 if (bc)
                 {
-                    rCommander = rCommander1;
+                    rCommander = (float[])rCommander1.Clone();
                     if (RedUnits.Contains(ds.statList[17]))
                     {
                         if (quantitiesRed[RedUnits.IndexOf(ds.statList[17])] >= 300)

@@ -156,6 +156,22 @@ public class LandTests
     }
 
     /// <summary>
+    /// Blue's 400 Royal Longbowmen (attack 7, 355 left) scale its wounded multiplier 20 by 4 for red's
+    /// roll, a certain wound: red's morale 6000 * (1 - 0.1) less 2800 * 10 % / 3 = 93 deaths * 30. A
+    /// second run from the same inputs gives the same report, and the typed multiplier stays.
+    /// </summary>
+    [Fact]
+    public void ASecondBattleRunsFromTheSameInputs()
+    {
+        DamageCalculations dc = Battle(Scene.Army("Red", "2", 3, 600), Scene.Army("Blue", "1", 17, 400), Stats(1, 0, 0), Shares(0, "10", "10"), new[] { "BlueCommander#0 InsertCommander 20" });
+        List<string> first = dc.redOutput.ToList();
+        Scene.Send("Output Clear", "Calculator LoadData");
+        Assert.Equal(first, dc.redOutput);
+        Assert.Equal(2610f, dc.rMorale);
+        Assert.Equal(20f, Scene.Get<DamageInput>("Damage").BCommander[0]);
+    }
+
+    /// <summary>
     /// Both sides field 300 Royal Guard (only the wound can be rolled) with a 10 % * 2.5 = 25 % wound
     /// chance in melee. Seed 0 rolls 72.6 for red, then 81.7 for blue: neither is wounded.
     /// </summary>
