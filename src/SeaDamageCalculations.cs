@@ -312,11 +312,10 @@ public class SeaDamageCalculations : MonoBehaviour
                 }
             }
 
-            // Red takes damage before Blue deals its own, but each side's outgoing damage is
-            // computed from quantities before either side is hit only for Blue; Red's attack uses
-            // its already reduced quantities. Swapping these lines changes results.
+            // Both sides' outgoing damage is computed from quantities before either side is hit.
+            float redDamage = RedDealDamage(0, false, false);
             DealDamageToRed(0, BlueDealDamage(0, false, false));
-            DealDamageToBlue(0, RedDealDamage(0, false, false));
+            DealDamageToBlue(0, redDamage);
             //check if commander got hit for red
             if(rc == true)
             {
@@ -521,13 +520,15 @@ public class SeaDamageCalculations : MonoBehaviour
                 // Only the first melee round applies the ferocious charge doubling.
                 if(i == 0)
                 {
+                    float redDamage = RedDealDamage(1, true, false);
                     DealDamageToRed(1, BlueDealDamage(1, true, false));
-                    DealDamageToBlue(1, RedDealDamage(1, true, false));
+                    DealDamageToBlue(1, redDamage);
                 }
                 else
                 {
+                    float redDamage = RedDealDamage(1, false, false);
                     DealDamageToRed(1, BlueDealDamage(1, false, false));
-                    DealDamageToBlue(1, RedDealDamage(1, false, false));
+                    DealDamageToBlue(1, redDamage);
                 }
 
                 //check if commander got hit for red

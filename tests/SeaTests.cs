@@ -41,9 +41,9 @@ public class SeaTests
     /// (400*5 + 300*6) * 10 = 38000. Blue: 300 Spear Militia on 1 armed merchant ship, 100 Oathsworn
     /// on 1 drakkar, multipliers 5: (300*4 + 100*7) * 5 = 9500. Shares: red 2/3 and 1/3, blue 1/2 each.
     /// Skirmish: blue strikes 300*2 + 100*4 = 1000 first: 1000*2/3/3 = 222 Retainers (178 left),
-    ///   1000/3/(4*1.05) = 79 Thegns (221 left); morale 38000 - 301*30 = 28970. Red strikes back with
-    ///   what is left: 178*3 + 221*5*1.1 = 1749.5: 874.75/2 = 437 Militia, 137 over carried as 274
-    ///   damage to the Oathsworn: (874.75 + 274)/5 = 229: blue is wiped out and broken.
+    ///   1000/3/(4*1.05) = 79 Thegns (221 left); morale 38000 - 301*30 = 28970. Red strikes with what
+    ///   it had at the start of the round: 400*3 + 300*5*1.1 = 2850: 1425/2 = 712 Militia, 412 over
+    ///   carried as 824 damage to the Oathsworn: (1425 + 824)/5 = 449: blue is wiped out and broken.
     /// Melee is skipped; one pursuit round finds nothing left. Pages: prephase, skirmish, pursuit, conclusion.
     /// </summary>
     static SeaDamageCalculations MainBattle(string rounds = "1 1 1", string stats = "") => Battle("0 0 0 0 0 0 " + rounds, stats,
@@ -99,14 +99,26 @@ public class SeaTests
     }
 
     /// <summary>
-    /// With +100 % defence typed for blue's Spearmen in the skirmish, red's 1749.5 kill 874.75/4 = 218
-    /// Militia and 874.75/10 = 87 Oathsworn; no melee round follows.
+    /// With +300 % defence typed for blue's Spearmen in the skirmish, red's 2850 kill 1425/8 = 178
+    /// Militia and 1425/20 = 71 Oathsworn; no melee round follows.
     /// </summary>
     [Fact]
     public void BluesPhaseFiguresComeFromBluesGrid()
     {
-        SeaDamageCalculations sdc = MainBattle("1 0 1", "Stats SDefense1 100");
-        Assert.Equal(new[] { 82, 13 }, Quantities(sdc.BlueUnits));
+        SeaDamageCalculations sdc = MainBattle("1 0 1", "Stats SDefense1 300");
+        Assert.Equal(new[] { 122, 29 }, Quantities(sdc.BlueUnits));
+    }
+
+    /// <summary>
+    /// 300 Oathsworn (attack 4, defence 5) a side on armed merchant ships, one skirmish and two melee
+    /// rounds. Each round both strike with what they had at its start: 1200 each, 240 deaths a side;
+    /// then 240 each, 48 a side; then 48 each, 9 a side.
+    /// </summary>
+    [Fact]
+    public void BothSidesStrikeWithTheirNumbersFromTheStartOfTheRound()
+    {
+        SeaDamageCalculations sdc = Battle("0 0 0 0 0 0 1 2 0", "", Boat(0, "Red", "10", 9, 300), Ships("Red", 1), Boat(0, "Blue", "10", 9, 300), Ships("Blue", 1));
+        Assert.Equal(new[] { 3, 3 }, Quantities(sdc.RedUnits).Concat(Quantities(sdc.BlueUnits)));
     }
 
     /// <summary>
