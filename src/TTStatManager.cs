@@ -374,9 +374,9 @@ public class TTStatManager : MonoBehaviour
                     list.Add(g.transform.GetChild(i).GetChild(2).gameObject.GetComponent<InputField>());
                 }
             }
-            // This assigns the reference, not a copy. After it runs, both names point to one
-            // array, so later edits to either side change both until the scene reloads.
-            UStats = UStats1;
+            // This copies the values, not the reference, so later edits to either side change that
+            // side only.
+            UStats = (float[,])UStats1.Clone();
 
             for (int i =0; i < 5; i++)
             {
@@ -404,8 +404,8 @@ public class TTStatManager : MonoBehaviour
                     list.Add(g.transform.GetChild(i).GetChild(2).gameObject.GetComponent<InputField>());
                 }
             }
-            // As above, this shares one array between both sides instead of copying the values.
-            UStats1 = UStats;
+            // As above, this copies the values instead of sharing one array between both sides.
+            UStats1 = (float[,])UStats.Clone();
             for (int i = 0; i < 5; i++)
             {
                 list[i * 2].text = UStats[0, i * 2 + 1].ToString();

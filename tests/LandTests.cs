@@ -73,7 +73,9 @@ public class LandTests
         Scene.Send("Stats MirrorStats 0");
         // The red fields of page 2 are the 21st to 25th attack and defence fields.
         Assert.Equal(("0", "7"), (Scene.Get<InputField>("Attack", 20).text, Scene.Get<InputField>("Defense", 24).text));
-        Assert.Same(ttsm.UStats1, ttsm.UStats);
+        Assert.Equal(ttsm.UStats1, ttsm.UStats);
+        Scene.Send("Stats SAttack1 9", "Stats MirrorStats 1", "Stats SAttack 4");
+        Assert.Equal((4f, 0f), (ttsm.UStats[2, 1], ttsm.UStats1[2, 1]));
     }
 
     [Fact]
