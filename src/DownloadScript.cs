@@ -4,6 +4,7 @@ using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Loads unit, terrain and ship stats from the spreadsheet and caches each raw response in
@@ -161,15 +162,15 @@ public class DownloadScript : MonoBehaviour
         createTerrainStatBlock(b);
         // Columns 5, 6 and 8 of the first three data rows hold percentage values; the '%' is
         // stripped before parsing.
-        CommanderChances[0] = float.Parse(a[0][5].Replace("%", ""));
-        CommanderChances[1] = float.Parse(a[1][5].Replace("%", ""));
-        CommanderChances[2] = float.Parse(a[2][5].Replace("%", ""));
-        DefeatedCommanderChances[0] = float.Parse(a[0][6].Replace("%", ""));
-        DefeatedCommanderChances[1] = float.Parse(a[1][6].Replace("%", ""));
-        DefeatedCommanderChances[2] = float.Parse(a[2][6].Replace("%", ""));
-        MoralePenalty[0] = float.Parse(a[0][8].Replace("%", ""));
-        MoralePenalty[1] = float.Parse(a[1][8].Replace("%", ""));
-        MoralePenalty[2] = float.Parse(a[2][8].Replace("%", ""));
+        CommanderChances[0] = float.Parse(a[0][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        CommanderChances[1] = float.Parse(a[1][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        CommanderChances[2] = float.Parse(a[2][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[0] = float.Parse(a[0][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[1] = float.Parse(a[1][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[2] = float.Parse(a[2][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[0] = float.Parse(a[0][8].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[1] = float.Parse(a[1][8].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[2] = float.Parse(a[2][8].Replace("%", ""), CultureInfo.InvariantCulture);
         foreach (TerrainStats ts in terrainList)
         {
             if(dd != null)

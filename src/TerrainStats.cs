@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -49,11 +50,11 @@ public class TerrainStats : MonoBehaviour
         float f;
         if (s.Contains("+"))
         {
-            f = float.Parse((s.Substring(s.IndexOf('+') + 1, s.IndexOf('%')-1)).Replace(" ", "")) / 100.0f;
+            f = float.Parse((s.Substring(s.IndexOf('+') + 1, s.IndexOf('%')-1)).Replace(" ", ""), CultureInfo.InvariantCulture) / 100.0f;
         }
         else
         {
-            f = -1 * float.Parse(s.Substring(s.IndexOf('-') + 1, s.IndexOf('%') - 1).Replace(" ", "")) / 100.0f;
+            f = -1 * float.Parse(s.Substring(s.IndexOf('-') + 1, s.IndexOf('%') - 1).Replace(" ", ""), CultureInfo.InvariantCulture) / 100.0f;
         }
         return f;
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -33,8 +34,8 @@ public class UnitStats : MonoBehaviour
         Culture = p[3];
         Cost = int.Parse(p[4]);
         Upkeep = int.Parse(p[5]);
-        Attack = float.Parse(p[6]);
-        Defense = float.Parse(p[7]);
+        Attack = float.Parse(p[6], CultureInfo.InvariantCulture);
+        Defense = float.Parse(p[7], CultureInfo.InvariantCulture);
         Morale = int.Parse(p[8]);
         // Only the first matching trait in the optional tenth cell is set, because the checks form
         // an else-if chain. A cell naming two traits sets only the one tested earlier.

@@ -53,11 +53,16 @@ public class SheetsTests
         Assert.Equal(new[] { "Swamps", "Forests", "Mountains", "Hills", "Plains" }, ds.dd.options.Select(o => o.text));
     }
 
+    /// <summary>Loaded where the decimal separator is a comma; the sheets' figures keep their points.</summary>
     [Fact]
     public void LoadsUnitsTerrainsAndShipsFromTheSpreadsheet()
     {
         Scene.FreshPrefs();
-        AssertMatchesSheets(Load(Scene.Url));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        DownloadScript ds;
+        try { ds = Load(Scene.Url); } finally { CultureInfo.CurrentCulture = culture; }
+        AssertMatchesSheets(ds);
     }
 
     [Fact]
