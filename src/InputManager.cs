@@ -34,11 +34,11 @@ public class InputManager : MonoBehaviour
     }
     public void SetQuantity(string i)
     {
-        // An empty field keeps the old quantity; other text that is not a number makes int.Parse
-        // throw.
-        if (i.Length >= 1)
+        // An empty field or other text that is not a number keeps the old quantity.
+        int q;
+        if (int.TryParse(i, out q))
         {
-            aui.quantities[pos] = int.Parse(i);
+            aui.quantities[pos] = q;
         }
     }
 }

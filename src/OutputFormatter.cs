@@ -55,11 +55,15 @@ public class OutputFormatter : MonoBehaviour
     }
 
     /// <summary>
-    /// Does nothing for an index out of range, but text that is not a number makes int.Parse throw.
+    /// Does nothing for text that is not a number or an index out of range.
     /// </summary>
     public void Select(string x)
     {
-        int i = int.Parse(x);
+        int i;
+        if (!int.TryParse(x, out i))
+        {
+            return;
+        }
         if (i >= 0 && i < rText.Count)
         {
             pos = i;

@@ -41,7 +41,7 @@ public class HostTests
     [Fact]
     public void AnEventOffScreenOrAThrowingHandlerIsReportedAndTheNextEventRuns()
     {
-        string output = Scene.Run("Menu ChangeScene 1", "Output Select 1", "RedRow SetQuantity abc", "RedRow SetQuantity 40");
+        string output = Scene.Run("Menu ChangeScene 1", "Output Select 1", "AddUnit1 SetCommand abc", "RedRow SetQuantity 40");
         Assert.Contains("Not on screen: Output", output);
         Assert.Contains("FormatException: ", output);
         Assert.Equal(40, Scene.Get<AddUnitInput>("AddUnit1").quantities[0]);
