@@ -321,10 +321,11 @@ public class SeaDamageCalculations : MonoBehaviour
             {
                 // A commander can be hit only once per battle; rc stays false afterwards, which
                 // also removes the command bonus from attack and defense. Enemy sharpshooters
-                // quadruple the wounding chance, and sworn protectors rule out killing or capture.
+                // multiply the wounding chance by bowmenModifier, and sworn protectors rule out
+                // killing or capture.
                 if(cred && cbblue)
                 {
-                    if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.BlueMultipliers[0]))
+                    if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.BlueMultipliers[0]))
                     {
                         commanderRS = 1;
                         rc = false;
@@ -344,7 +345,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 }
                 else if(cred == false && cbblue)
                 {
-                    if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.BlueMultipliers[0]))
+                    if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.BlueMultipliers[0]))
                     {
                         commanderRS = 1;
                         rc = false;
@@ -399,7 +400,7 @@ public class SeaDamageCalculations : MonoBehaviour
             {
                 if(cblue && cbred)
                 {
-                    if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.RedMultipliers[0]))
+                    if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.RedMultipliers[0]))
                     {
                         commanderBS = 1;
                         bc = false;
@@ -417,7 +418,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 }
                 else if(cblue == false && cbred)
                 {
-                    if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.RedMultipliers[0]))
+                    if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.RedMultipliers[0]))
                     {
                         commanderBS = 1;
                         bc = false;
@@ -536,7 +537,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 {
                     if(cred && cbblue)
                     {
-                        if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.BlueMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.BlueMultipliers[0]))
                         {
                             commanderRM = 1;
                             rc = false;
@@ -554,7 +555,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     }
                     else if(cred == false && cbblue)
                     {
-                        if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.BlueMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.BlueMultipliers[0]))
                         {
                             commanderRM = 1;
                             rc = false;
@@ -607,7 +608,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 {
                     if(cblue && cbred)
                     {
-                        if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.RedMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.RedMultipliers[0]))
                         {
                             commanderBM = 1;
                             bc = false;
@@ -625,7 +626,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     }
                     else if(cblue == false && cbred)
                     {
-                        if(Random.Range(0f, 100f) < (4f * cProbabilities[0] * cm.RedMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * cProbabilities[0] * cm.RedMultipliers[0]))
                         {
                             commanderBM = 1;
                             bc = false;
@@ -739,7 +740,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 {
                     if(cred && cbblue)
                     {
-                        if(Random.Range(0f, 100f) < (4f * dcProbabilities[0] * cm.BlueMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * dcProbabilities[0] * cm.BlueMultipliers[0]))
                         {
                             commanderRP = 1;
                             rc = false;
@@ -755,7 +756,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     }
                     else if(cred == false && cbblue)
                     {
-                        if(Random.Range(0f, 100f) < (4f * dcProbabilities[0] * cm.BlueMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * dcProbabilities[0] * cm.BlueMultipliers[0]))
                         {
                             commanderRP = 1;
                             rc = false;
@@ -850,7 +851,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 {
                     if(cblue && cbred)
                     {
-                        if(Random.Range(0f, 100f) < (4f * dcProbabilities[0] * cm.RedMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * dcProbabilities[0] * cm.RedMultipliers[0]))
                         {
                             commanderBP = 1;
                             bc = false;
@@ -866,7 +867,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     }
                     else if(cblue == false && cbred)
                     {
-                        if(Random.Range(0f, 100f) < (4f * dcProbabilities[0] * cm.RedMultipliers[0]))
+                        if(Random.Range(0f, 100f) < (bowmenModifier * dcProbabilities[0] * cm.RedMultipliers[0]))
                         {
                             commanderBP = 1;
                             bc = false;
