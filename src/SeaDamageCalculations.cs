@@ -1047,11 +1047,6 @@ public class SeaDamageCalculations : MonoBehaviour
     private void DealDamageToRed(int phase, float damage)
     {
         float leakage = 0f;
-        int totalRed = 0;
-        foreach(BoatUnitStats bus in RedUnits)
-        {
-            totalRed += bus.quantity;
-        }
         foreach(BoatUnitStats b in RedUnits)
         {
             float bonus = 0f;
@@ -1098,12 +1093,6 @@ public class SeaDamageCalculations : MonoBehaviour
     private void DealDamageToBlue(int phase, float damage)
     {
         float leakage = 0f;
-        // This total is not used in the damage.
-        int totalRed = 0;
-        foreach(BoatUnitStats bus in BlueUnits)
-        {
-            totalRed += bus.quantity;
-        }
         foreach(BoatUnitStats b in BlueUnits)
         {
             float bonus = 0f;
