@@ -232,8 +232,8 @@ public class SeaDamageCalculations : MonoBehaviour
     public void DoBattle()
     {
         //pre battle output
-        string temp = "Prephase: \n";
-        string temp2 = "\n";
+        string redReport = "Prephase: \n";
+        string blueReport = "\n";
 
         // Reports print a boat heading only when bus.boat rises, which works because units are
         // stored in ascending boat order.
@@ -244,15 +244,15 @@ public class SeaDamageCalculations : MonoBehaviour
             if(bus.boat > prevBoatR)
             {
                 prevBoatR = bus.boat;
-                temp += "\n" + Boats[prevBoatR] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
+                redReport += "\n" + Boats[prevBoatR] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
             }
             else
             {
-                temp += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
+                redReport += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
             }
         }
 
-        temp += "Morale: " + (RedMorale.ToString() + "\n");
+        redReport += "Morale: " + (RedMorale.ToString() + "\n");
 
         int prevBoatB = -1;
 
@@ -261,18 +261,18 @@ public class SeaDamageCalculations : MonoBehaviour
             if(bus.boat > prevBoatB)
             {
                 prevBoatB = bus.boat;
-                temp2 += "\n" + Boats[prevBoatB] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
+                blueReport += "\n" + Boats[prevBoatB] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
             }
             else
             {
-                temp2 += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
+                blueReport += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\n";
             }
         }
 
-        temp2 += "Morale: " + (BlueMorale.ToString() + "\n");
+        blueReport += "Morale: " + (BlueMorale.ToString() + "\n");
 
-        redOutput.Add(temp);
-        blueOutput.Add(temp2);
+        redOutput.Add(redReport);
+        blueOutput.Add(blueReport);
 
         //skirmish phase
         for(int i = 0; i < cm.rounds[0]; i++)
@@ -692,7 +692,7 @@ public class SeaDamageCalculations : MonoBehaviour
             for(int i = 0; i < cm.rounds[2]; i++)
             {
                 bool cbblue = false;
-                bool carmed = false;
+                bool hasUnbreakable = false;
                 bool cred = false;
 
                 int commanderRP = 0;
@@ -712,7 +712,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     bus.tempStartingQuantity = bus.quantity;
                     if(bus.Unbreakable)
                     {
-                        carmed = true;
+                        hasUnbreakable = true;
                     }
                     if(bus.SwornProtectors && bus.quantity > 300)
                     {
@@ -723,7 +723,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 // If the broken side has any unbreakable unit, it trades blows at pursuit rates,
                 // firing back with only its unbreakable units using melee attack bonuses;
                 // otherwise it only takes melee phase damage.
-                if(carmed) //special case
+                if(hasUnbreakable) //special case
                 {
                     DealDamageToRed(2, BlueDealDamage(2, false, false));
                     // The fleeing side's quantity has already been reduced by the hit above before
@@ -808,7 +808,7 @@ public class SeaDamageCalculations : MonoBehaviour
             for(int i = 0; i < cm.rounds[2]; i++)
             {
                 bool cbred = false;
-                bool carmed = false;
+                bool hasUnbreakable = false;
                 bool cblue = false;
 
                 int commanderBP = 0;
@@ -828,7 +828,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     bus.tempStartingQuantity = bus.quantity;
                     if(bus.Unbreakable)
                     {
-                        carmed = true;
+                        hasUnbreakable = true;
                     }
                     if(bus.SwornProtectors && bus.quantity > 300)
                     {
@@ -836,7 +836,7 @@ public class SeaDamageCalculations : MonoBehaviour
                     }
                 }
 
-                if(carmed) //special case
+                if(hasUnbreakable) //special case
                 {
                     DealDamageToBlue(2, RedDealDamage(2, false, false));
                     DealDamageToRed(2, BlueDealDamage(1, false, true));
@@ -1136,7 +1136,7 @@ public class SeaDamageCalculations : MonoBehaviour
     /// </summary>
     private void returnRedOutput(string phase, int round, int commanderOutcome){
         int prevBoat = -1;
-        string temp = "Phase: " + phase + " Round : " + round.ToString() + "\n";
+        string report = "Phase: " + phase + " Round : " + round.ToString() + "\n";
 
         foreach(BoatUnitStats bus in RedUnits)
         {
@@ -1144,37 +1144,37 @@ public class SeaDamageCalculations : MonoBehaviour
                 if(bus.boat > prevBoat)
                 {
                     prevBoat = bus.boat;
-                    temp += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
+                    report += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
                 }
                 else
                 {
-                    temp += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
+                    report += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
                 }
             }
         }
-        temp += "Morale: " + ((int)RedMorale).ToString() + "\n";
+        report += "Morale: " + ((int)RedMorale).ToString() + "\n";
 
         if(commanderOutcome == 1)
         {
-            temp += "Commander Wounded\n";
+            report += "Commander Wounded\n";
         }
         else if(commanderOutcome == 2)
         {
-            temp += "Commander Killed\n";
+            report += "Commander Killed\n";
         }
         else if(commanderOutcome == 3)
         {
-            temp += "Commander Captured\n";
+            report += "Commander Captured\n";
         }
 
-        redOutput.Add(temp);
+        redOutput.Add(report);
     }
 
     private void returnBlueOutput(string phase, int round, int commanderOutcome){
         int prevBoat = -1;
         // Blue reports omit the phase header so they line up beside the red report of the same
         // index.
-        string temp = "\n";
+        string report = "\n";
 
         foreach(BoatUnitStats bus in BlueUnits)
         {
@@ -1182,30 +1182,30 @@ public class SeaDamageCalculations : MonoBehaviour
                 if(bus.boat > prevBoat)
                 {
                     prevBoat = bus.boat;
-                    temp += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
+                    report += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
                 }
                 else
                 {
-                    temp += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
+                    report += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.tempStartingQuantity - bus.quantity).ToString() + "\n";
                 }
             }
         }
-        temp += "Morale: " + ((int)BlueMorale).ToString() + "\n";
+        report += "Morale: " + ((int)BlueMorale).ToString() + "\n";
 
         if(commanderOutcome == 1)
         {
-            temp += "Commander Wounded\n";
+            report += "Commander Wounded\n";
         }
         else if(commanderOutcome == 2)
         {
-            temp += "Commander Killed\n";
+            report += "Commander Killed\n";
         }
         else if(commanderOutcome == 3)
         {
-            temp += "Commander Captured\n";
+            report += "Commander Captured\n";
         }
         
-        blueOutput.Add(temp);
+        blueOutput.Add(report);
     }
 
     private void FixMorale()
@@ -1227,39 +1227,39 @@ public class SeaDamageCalculations : MonoBehaviour
     public void Conclude()
     {
         int prevBoat = -1;
-        string temp = "Conclusion:\n";
-        string temp2;
+        string redReport = "Conclusion:\n";
+        string blueReport;
         foreach(BoatUnitStats bus in RedUnits)
         {
             if(bus.boat > prevBoat)
             {
                 prevBoat = bus.boat;
-                temp += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
+                redReport += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
             }
             else
             {
-                temp += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
+                redReport += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
             }
         }
-        temp += "Morale: " + ((int)RedMorale).ToString() + "\n";
-        redOutput.Add(temp);
+        redReport += "Morale: " + ((int)RedMorale).ToString() + "\n";
+        redOutput.Add(redReport);
 
         prevBoat = -1;
-        temp2 = "\n";
+        blueReport = "\n";
 
         foreach(BoatUnitStats bus in BlueUnits)
         {
             if(bus.boat > prevBoat)
             {
                 prevBoat = bus.boat;
-                temp2 += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
+                blueReport += "\n" + Boats[prevBoat] + "\n" + bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
             }
             else
             {
-                temp2 += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
+                blueReport += bus.quantity.ToString() + " " + bus.DiscordEmoji + "\nCasualties: " + (bus.StartingQuantity - bus.quantity).ToString() + "\n";
             }
         }
-        temp2 += "Morale: " + ((int)BlueMorale).ToString() + "\n";
-        blueOutput.Add(temp2);
+        blueReport += "Morale: " + ((int)BlueMorale).ToString() + "\n";
+        blueOutput.Add(blueReport);
     }
 }
