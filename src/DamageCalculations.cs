@@ -253,14 +253,14 @@ public class DamageCalculations : MonoBehaviour
         {
             if (rc)
             {
-                modifier += (float)(rcommand / 10);
+                modifier += rcommand / 10;
             }
         }
         else
         {
             if (bc)
             {
-                modifier += (float)(bcommand / 10);
+                modifier += bcommand / 10;
             }
         }
         // The first flag is set only on the first melee round. A ferocious charge doubles the
@@ -376,14 +376,14 @@ public class DamageCalculations : MonoBehaviour
         {
             if (rc)
             {
-                modifier += (float)(rcommand / 10);
+                modifier += rcommand / 10;
             }
         }
         else
         {
             if (bc)
             {
-                modifier += (float)(bcommand / 10);
+                modifier += bcommand / 10;
             }
         }
         return unis.Defense * (1 + modifier);
@@ -1108,19 +1108,19 @@ public class DamageCalculations : MonoBehaviour
     /// </summary>
     public void Conclude()
     {
-        string redCasualties = "";
+        string redReport = "";
         for (int i = 0; i<RedUnits.Count; i++)
         {
             Debug.Log(auiRed.quantities[i]);
-            redCasualties += (quantitiesRed[i]).ToString() + " " + RedUnits[i].DiscordEmoji + "\n" + "Casualties: " + (StartingQuantitiesRed[i] - quantitiesRed[i]).ToString() + "\n"; ;
+            redReport += quantitiesRed[i].ToString() + " " + RedUnits[i].DiscordEmoji + "\n" + "Casualties: " + (StartingQuantitiesRed[i] - quantitiesRed[i]).ToString() + "\n";
         }
-        string blueCasualties = "";
+        string blueReport = "";
         for (int i = 0; i < BlueUnits.Count; i++)
         {
             Debug.Log(auiBlue.quantities[i]);
-            blueCasualties += (quantitiesBlue[i]).ToString() + " " + BlueUnits[i].DiscordEmoji + "\n" + "Casualties: " + (StartingQuantitiesBlue[i]-quantitiesBlue[i]).ToString() + "\n";
+            blueReport += quantitiesBlue[i].ToString() + " " + BlueUnits[i].DiscordEmoji + "\n" + "Casualties: " + (StartingQuantitiesBlue[i]-quantitiesBlue[i]).ToString() + "\n";
         }
-        of.ConclusionFormat(redCasualties, blueCasualties, result);
+        of.ConclusionFormat(redReport, blueReport, result);
     }
     public void ToggleRandom(bool b)
     {
