@@ -104,27 +104,27 @@ public class DownloadScript : MonoBehaviour
     /// </summary>
     public void LoadSheetData(string json)
     {
-        List<string> a = new List<string>();
-        a.AddRange( json.Split('['));
-        a.RemoveRange(0, 3);
-        for(int i = 0; i < a.Count; i++)
+        List<string> rows = new List<string>();
+        rows.AddRange( json.Split('['));
+        rows.RemoveRange(0, 3);
+        for(int i = 0; i < rows.Count; i++)
         {
-            if(a[i].Length < 40)
+            if(rows[i].Length < 40)
             {
-                a.RemoveAt(i);
+                rows.RemoveAt(i);
                 // Steps back so the entry moved into index i is also checked.
                 i--;
             }
             else
             {
-                a[i] = a[i].Replace("  ],  ", "").Remove(0, 1).Replace("\", \"", "|").Replace("\"", "").Replace("  ]]", "").Replace("}", "");
+                rows[i] = rows[i].Replace("  ],  ", "").Remove(0, 1).Replace("\", \"", "|").Replace("\"", "").Replace("  ]]", "").Replace("}", "");
             }
         }
-        foreach (string s in a)
+        foreach (string row in rows)
         {
-            UnitStats b = gameObject.AddComponent<UnitStats>();
-            statList.Add(b);
-            b.InstantiateUnitStats(s.Split('|'));
+            UnitStats unit = gameObject.AddComponent<UnitStats>();
+            statList.Add(unit);
+            unit.InstantiateUnitStats(row.Split('|'));
         }
     }
 
@@ -134,43 +134,43 @@ public class DownloadScript : MonoBehaviour
     /// </summary>
     public void LoadTerrainData(string json)
     {
-        string[] s = json.Split('[');
-        List<string[]> a = new List<string[]>();
-        for(int i = 3; i < s.Length; i++)
+        string[] pieces = json.Split('[');
+        List<string[]> rows = new List<string[]>();
+        for(int i = 3; i < pieces.Length; i++)
         {
-            a.Add(s[i].Split('|'));
+            rows.Add(pieces[i].Split('|'));
         }
-        List<string> b = new List<string>();
-        foreach(string[] st in a)
+        List<string> block = new List<string>();
+        foreach(string[] row in rows)
         {
-            if(st[0].Length > 3)
+            if(row[0].Length > 3)
             {
-                if(b.Count > 0)
+                if(block.Count > 0)
                 {
-                    createTerrainStatBlock(b);
+                    createTerrainStatBlock(block);
                 }
-                b.Clear();
-                b.Add(st[0]);
-                b.Add(st[1]);
+                block.Clear();
+                block.Add(row[0]);
+                block.Add(row[1]);
             }
-            else if(st[1].Length > 3)
+            else if(row[1].Length > 3)
             {
-                b.Add(st[1]);
+                block.Add(row[1]);
             }
         }
         // Flushes the last block, which no following header closes.
-        createTerrainStatBlock(b);
+        createTerrainStatBlock(block);
         // Columns 5, 6 and 8 of the first three data rows hold percentage values; the '%' is
         // stripped before parsing.
-        CommanderChances[0] = float.Parse(a[0][5].Replace("%", ""), CultureInfo.InvariantCulture);
-        CommanderChances[1] = float.Parse(a[1][5].Replace("%", ""), CultureInfo.InvariantCulture);
-        CommanderChances[2] = float.Parse(a[2][5].Replace("%", ""), CultureInfo.InvariantCulture);
-        DefeatedCommanderChances[0] = float.Parse(a[0][6].Replace("%", ""), CultureInfo.InvariantCulture);
-        DefeatedCommanderChances[1] = float.Parse(a[1][6].Replace("%", ""), CultureInfo.InvariantCulture);
-        DefeatedCommanderChances[2] = float.Parse(a[2][6].Replace("%", ""), CultureInfo.InvariantCulture);
-        MoralePenalty[0] = float.Parse(a[0][8].Replace("%", ""), CultureInfo.InvariantCulture);
-        MoralePenalty[1] = float.Parse(a[1][8].Replace("%", ""), CultureInfo.InvariantCulture);
-        MoralePenalty[2] = float.Parse(a[2][8].Replace("%", ""), CultureInfo.InvariantCulture);
+        CommanderChances[0] = float.Parse(rows[0][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        CommanderChances[1] = float.Parse(rows[1][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        CommanderChances[2] = float.Parse(rows[2][5].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[0] = float.Parse(rows[0][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[1] = float.Parse(rows[1][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        DefeatedCommanderChances[2] = float.Parse(rows[2][6].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[0] = float.Parse(rows[0][8].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[1] = float.Parse(rows[1][8].Replace("%", ""), CultureInfo.InvariantCulture);
+        MoralePenalty[2] = float.Parse(rows[2][8].Replace("%", ""), CultureInfo.InvariantCulture);
         foreach (TerrainStats ts in terrainList)
         {
             if(dd != null)
@@ -186,30 +186,30 @@ public class DownloadScript : MonoBehaviour
     /// </summary>
     public void LoadShipData(string json)
     {
-        string[] s = json.Split('[');
-        List<string[]> a = new List<string[]>();
-        for (int i = 3; i < s.Length; i++)
+        string[] pieces = json.Split('[');
+        List<string[]> rows = new List<string[]>();
+        for (int i = 3; i < pieces.Length; i++)
         {
-            a.Add(s[i].Split('|'));
+            rows.Add(pieces[i].Split('|'));
         }
-        List<string> b = new List<string>();
-        foreach (string[] st in a)
+        List<string> block = new List<string>();
+        foreach (string[] row in rows)
         {
-            if (st[0].Length > 3)
+            if (row[0].Length > 3)
             {
-                if (b.Count > 0)
+                if (block.Count > 0)
                 {
-                    createShipStatBlock(b);
+                    createShipStatBlock(block);
                 }
-                b.Clear();
-                b.Add(st[0]);
-                b.Add(st[1]);
+                block.Clear();
+                block.Add(row[0]);
+                block.Add(row[1]);
             }
-            else if (st[1].Length > 3)
+            else if (row[1].Length > 3)
             {
-                b.Add(st[1]);
+                block.Add(row[1]);
             }
         }
-        createShipStatBlock(b);
+        createShipStatBlock(block);
     }
 }
