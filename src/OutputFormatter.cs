@@ -37,17 +37,17 @@ public class OutputFormatter : MonoBehaviour
         }
         for(int i = 0; i < rOutput.Count; i++)
         {
-            GameObject a = Instantiate(rTextTemplate, redSpot.position, redSpot.rotation, transform);
-            rText.Add(a);
-            a.GetComponent<Text>().text = "Round " + i.ToString() + "\n\n" + rOutput[i];
-            a.SetActive(false);
+            GameObject page = Instantiate(rTextTemplate, redSpot.position, redSpot.rotation, transform);
+            rText.Add(page);
+            page.GetComponent<Text>().text = "Round " + i.ToString() + "\n\n" + rOutput[i];
+            page.SetActive(false);
         }
         for (int i = 0; i < bOutput.Count; i++)
         {
-            GameObject a = Instantiate(bTextTemplate, blueSpot.position, blueSpot.rotation, transform);
-            bText.Add(a);
-            a.GetComponent<Text>().text = "\n\n" + bOutput[i];
-            a.SetActive(false);
+            GameObject page = Instantiate(bTextTemplate, blueSpot.position, blueSpot.rotation, transform);
+            bText.Add(page);
+            page.GetComponent<Text>().text = "\n\n" + bOutput[i];
+            page.SetActive(false);
         }
         // Assumes at least one round; with none this index is out of range.
         rText[0].SetActive(true);
@@ -101,7 +101,7 @@ public class OutputFormatter : MonoBehaviour
     /// Overwrites the last round's texts and copy line with the conclusion; result 0 is a draw, 1
     /// red and 2 blue.
     /// </summary>
-    public void ConclusionFormat(string s, string s1, int result)
+    public void ConclusionFormat(string redReport, string blueReport, int result)
     {
         string rwins = "";
         string bwins = "";
@@ -117,9 +117,9 @@ public class OutputFormatter : MonoBehaviour
         {
             bwins = "Blue Victory";
         }
-        rText[rText.Count - 1].GetComponent<Text>().text = "Conclusion:\n\n" + s + "\n" + rwins;
-        bText[bText.Count - 1].GetComponent<Text>().text = "\n\n" + s1 + "\n" + bwins;
-        copy[rText.Count - 1] = "Conclusion:   " + s.Replace("\n", " ") + " | " + s1.Replace("\n", " ") + "    " + rwins + bwins;
+        rText[rText.Count - 1].GetComponent<Text>().text = "Conclusion:\n\n" + redReport + "\n" + rwins;
+        bText[bText.Count - 1].GetComponent<Text>().text = "\n\n" + blueReport + "\n" + bwins;
+        copy[rText.Count - 1] = "Conclusion:   " + redReport.Replace("\n", " ") + " | " + blueReport.Replace("\n", " ") + "    " + rwins + bwins;
     }
 
     /// <summary>
