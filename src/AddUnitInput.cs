@@ -13,7 +13,7 @@ public class AddUnitInput : MonoBehaviour
     /// <summary>
     /// Counts the fixed first box, so with limit 5 only four more can be added.
     /// </summary>
-    private int y = 1; //number of inputs, starts at 1
+    private int inputCount = 1; //number of inputs, starts at 1
     public int CommandStat; //command stat
     public AddUnitInput a; //AddUnitInput object of previous side
 
@@ -22,8 +22,8 @@ public class AddUnitInput : MonoBehaviour
     public List<int> quantities = new List<int>(); //list of input unit quantities
 
     public int limit; //max number of inputs allowed
-    private List<GameObject> listOfInputs1; //list of inputs from the previous side
-    private float x; //offset from first in y axis
+    private List<GameObject> previousSideInputs; //list of inputs from the previous side
+    private float offset; //offset from first in y axis
 
 
     private void Start()
@@ -37,7 +37,7 @@ public class AddUnitInput : MonoBehaviour
         if(a != null)//if object not null
         {
             
-            listOfInputs1 = a.listOfInputs; //assign list of inputs1 to list of inputs from previous side
+            previousSideInputs = a.listOfInputs; //take the list of inputs from the previous side
             
         }
         else
@@ -54,37 +54,37 @@ public class AddUnitInput : MonoBehaviour
 
     public void AddInput()
     {
-        if (y < limit)//if max number not reached
+        if (inputCount < limit)//if max number not reached
         {
 
             // Each new box sits one step of a nineteenth-and-a-half of screen height lower; on a
             // 1080-pixel screen that is about 55.4 pixels.
-            x += (Screen.height / 19.5f);
+            offset += (Screen.height / 19.5f);
 
-            GameObject tmp = Instantiate(prefab, new Vector3(first.transform.position.x, first.transform.position.y - x, first.transform.position.z), first.transform.rotation, transform.parent); //instantiate prefab, offset by first for every increment of y
+            GameObject tmp = Instantiate(prefab, new Vector3(first.transform.position.x, first.transform.position.y - offset, first.transform.position.z), first.transform.rotation, transform.parent); //instantiate prefab, offset by first for every increment of inputCount
 
             listOfInputs.Add(tmp); 
-            // pos ties the box to its index in types and quantities, so it must be set before y
-            // increments.
-            tmp.GetComponent<InputManager>().pos = y; //set inputmanager pos to y
+            // pos ties the box to its index in types and quantities, so it must be set before
+            // inputCount increments.
+            tmp.GetComponent<InputManager>().pos = inputCount; //set inputmanager pos to inputCount
             types.Add("Spear Militia");
             quantities.Add(0);
-            y++; //increment number of inputs
+            inputCount++; //increment number of inputs
 
         }
     }
     public void RemoveInput()
     {
         // The first box is never removed; the count must stay at least 1.
-        if (listOfInputs1.Count > 1)//if no. of inputs is > 1 as is the default
+        if (previousSideInputs.Count > 1)//if no. of inputs is > 1 as is the default
         {
-            Destroy(listOfInputs1[listOfInputs1.Count - 1]); //destroy last input
-            listOfInputs1.RemoveAt(listOfInputs1.Count - 1); //remove last input
+            Destroy(previousSideInputs[previousSideInputs.Count - 1]); //destroy last input
+            previousSideInputs.RemoveAt(previousSideInputs.Count - 1); //remove last input
             a.types.RemoveAt(a.types.Count - 1); //remove last type
             a.quantities.RemoveAt(a.quantities.Count - 1); //remove last quantity
-            a.y--;//decrent number of inputs
+            a.inputCount--;//decrent number of inputs
             // Undoing the offset lets the next added box reuse the freed slot.
-            a.x -= (Screen.height / 19.5f); //reduce offset in y
+            a.offset -= (Screen.height / 19.5f); //reduce offset in y
         }
     }
     public void SetCommand(string s)

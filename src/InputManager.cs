@@ -11,7 +11,7 @@ public class InputManager : MonoBehaviour
     /// <summary>
     /// SetType indexes this list, so its order must match the dropdown options.
     /// </summary>
-    string[] l = { "Spear Militia", "Hunters", "Skirmishers", "Retainers", "Archers", "Ambushers", "Light Horsemen", "Thegns", "Huscarls", "Oathsworn", "Shieldmaidens", "Rangers", "Hearth Riders", "Berserkers", "Bloodsworn" , "Royal Guard", "Imperial Reclaimers", "Royal Longbowmen", "Royal Lancers"};
+    string[] unitNames = { "Spear Militia", "Hunters", "Skirmishers", "Retainers", "Archers", "Ambushers", "Light Horsemen", "Thegns", "Huscarls", "Oathsworn", "Shieldmaidens", "Rangers", "Hearth Riders", "Berserkers", "Bloodsworn" , "Royal Guard", "Imperial Reclaimers", "Royal Longbowmen", "Royal Lancers"};
     public bool two;
     AddUnitInput aui;
 
@@ -30,13 +30,13 @@ public class InputManager : MonoBehaviour
 
     public void SetType(int i)
     {
-        aui.types[pos] = l[i];
+        aui.types[pos] = unitNames[i];
     }
-    public void SetQuantity(string i)
+    public void SetQuantity(string s)
     {
         // An empty field or other text that is not a number keeps the old quantity.
         int q;
-        if (int.TryParse(i, out q))
+        if (int.TryParse(s, out q))
         {
             aui.quantities[pos] = q;
         }
