@@ -36,7 +36,7 @@ public class DamageInput : MonoBehaviour
     /// Count of rows by which red and blue have been moved down; Clear and the melee and retreat
     /// passes use it to move them back up.
     /// </summary>
-    int r; int b;
+    int redRows; int blueRows;
 
     public GameObject skirmish;
     public GameObject melee;
@@ -84,7 +84,7 @@ public class DamageInput : MonoBehaviour
             listOfInputs.Add(rdi);
             // Each row sits Screen.height / 19.5 below the last, so roughly 19 rows fit on screen.
             red.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-            r++;
+            redRows++;
         }
         // Commander rows are parented to this object, not to a phase panel, so they stay visible
         // whichever phase is selected.
@@ -94,20 +94,20 @@ public class DamageInput : MonoBehaviour
         rci.transform.GetChild(0).GetComponent<Text>().text = "Wounded Multiplier";
         listOfInputs.Add(rci);
         red.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-        r++;
+        redRows++;
         rci = Instantiate(rCommanderInput, red.position, bInput.transform.rotation, transform);
         rci.GetComponent<DamageInputManager>().num = 1;
         rci.GetComponent<DamageInputManager>().di = this;
         rci.transform.GetChild(0).GetComponent<Text>().text = "Killed Multiplier";
         listOfInputs.Add(rci);
         red.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-        r++;
+        redRows++;
         rci = Instantiate(rCommanderInput, red.position, bInput.transform.rotation, transform);
         rci.GetComponent<DamageInputManager>().num = 2;
         rci.GetComponent<DamageInputManager>().di = this;
         rci.transform.GetChild(0).GetComponent<Text>().text = "Captured Multiplier";
-        // The anchor is not moved after the last commander row, so r counts one row fewer than
-        // were placed.
+        // The anchor is not moved after the last commander row, so redRows counts one row fewer
+        // than were placed.
         listOfInputs.Add(rci);
 
 
@@ -134,7 +134,7 @@ public class DamageInput : MonoBehaviour
             }
             listOfInputs.Add(bdi);
             blue.position -= new Vector3(0f, Screen.height/19.5f, 0f);
-            b++;
+            blueRows++;
         }
         GameObject bci = Instantiate(bCommanderInput, blue.position, bInput.transform.rotation, transform);
         bci.GetComponent<DamageInputManager>().num = 0;
@@ -142,24 +142,24 @@ public class DamageInput : MonoBehaviour
         bci.transform.GetChild(0).GetComponent<Text>().text = "Wounded Multiplier";
         listOfInputs.Add(bci);
         blue.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-        b++;
+        blueRows++;
         bci = Instantiate(bCommanderInput, blue.position, bInput.transform.rotation, transform);
         bci.GetComponent<DamageInputManager>().num = 1;
         bci.GetComponent<DamageInputManager>().di = this;
         bci.transform.GetChild(0).GetComponent<Text>().text = "Killed Multiplier";
         listOfInputs.Add(bci);
         blue.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-        b++;
+        blueRows++;
         bci = Instantiate(bCommanderInput, blue.position, bInput.transform.rotation, transform);
         bci.GetComponent<DamageInputManager>().num = 2;
         bci.GetComponent<DamageInputManager>().di = this;
         bci.transform.GetChild(0).GetComponent<Text>().text = "Captured Multiplier";
         listOfInputs.Add(bci);
 
-        #region Melee
+        #region Red melee
         // Moves red back to its start so the melee column lines up with skirmish.
-        red.position += new Vector3(0f, Screen.height / 19.5f * r, 0f);
-        r = 0;
+        red.position += new Vector3(0f, Screen.height / 19.5f * redRows, 0f);
+        redRows = 0;
         for (int i = 0; i < redTeam.types.Count; i++)
         {
             GameObject rdi = Instantiate(rInput, red.position, bInput.transform.rotation, melee.transform);
@@ -177,14 +177,14 @@ public class DamageInput : MonoBehaviour
             }
             listOfInputs.Add(rdi);
             red.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-            r++;
+            redRows++;
         }
         // Moving back again makes retreat reuse the same rows as melee; those panels are told
         // apart only by which one is active.
-        red.position += new Vector3(0f, Screen.height / 19.5f * r, 0f);
-        r = 0;
+        red.position += new Vector3(0f, Screen.height / 19.5f * redRows, 0f);
+        redRows = 0;
         #endregion
-        #region Retreat
+        #region Red retreat
         for (int i = 0; i < redTeam.types.Count; i++)
         {
             GameObject rdi = Instantiate(rInput, red.position, bInput.transform.rotation, retreat.transform);
@@ -202,13 +202,13 @@ public class DamageInput : MonoBehaviour
             }
             listOfInputs.Add(rdi);
             red.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-            r++;
+            redRows++;
         }
         #endregion
-        #region Melee2
+        #region Blue melee
         // Moves blue back to its start, as was done for red.
-        blue.position += new Vector3(0f, Screen.height / 19.5f * b, 0f);
-        b = 0;
+        blue.position += new Vector3(0f, Screen.height / 19.5f * blueRows, 0f);
+        blueRows = 0;
         for (int i = 0; i < blueTeam.types.Count; i++)
         {
             GameObject bdi = Instantiate(bInput, blue.position, bInput.transform.rotation, melee.transform);
@@ -226,12 +226,12 @@ public class DamageInput : MonoBehaviour
             }
             listOfInputs.Add(bdi);
             blue.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-            b++;
+            blueRows++;
         }
-        blue.position += new Vector3(0f, Screen.height / 19.5f * b, 0f);
-        b = 0;
+        blue.position += new Vector3(0f, Screen.height / 19.5f * blueRows, 0f);
+        blueRows = 0;
         #endregion
-        #region Retreat2
+        #region Blue retreat
         for (int i = 0; i < blueTeam.types.Count; i++)
         {
             GameObject bdi = Instantiate(bInput, blue.position, bInput.transform.rotation, retreat.transform);
@@ -249,8 +249,9 @@ public class DamageInput : MonoBehaviour
             }
             listOfInputs.Add(bdi);
             blue.position -= new Vector3(0f, Screen.height / 19.5f, 0f);
-            // r and b remain set after the retreat loops so Clear can undo that last shift.
-            b++;
+            // redRows and blueRows remain set after the retreat loops so Clear can undo that last
+            // shift.
+            blueRows++;
         }
         #endregion
     }
@@ -260,10 +261,10 @@ public class DamageInput : MonoBehaviour
     /// </summary>
     public void Clear()
     {
-        red.position += new Vector3(0f, Screen.height / 19.5f * r, 0f);
-        blue.position += new Vector3(0f, Screen.height / 19.5f * b, 0f);
-        r = 0;
-        b = 0;
+        red.position += new Vector3(0f, Screen.height / 19.5f * redRows, 0f);
+        blue.position += new Vector3(0f, Screen.height / 19.5f * blueRows, 0f);
+        redRows = 0;
+        blueRows = 0;
         foreach(GameObject go in listOfInputs)
         {
             // The list is not emptied, so later calls will also try to destroy objects already
