@@ -131,37 +131,37 @@ public class SeaDamageCalculations : MonoBehaviour
     /// </summary>
     private void LoadData()
     {
-        for(int indx = 0; indx < 3; indx++)
+        for(int boat = 0; boat < 3; boat++)
         {
             float tempMoraleR = 0f;
             float tempMoraleB = 0f;
 
-            for(int i = 0; i < RedAUI[indx].types.Count; i++)
+            for(int i = 0; i < RedAUI[boat].types.Count; i++)
             {
-                if(RedAUI[indx].quantities[i] > 0)
+                if(RedAUI[boat].quantities[i] > 0)
                 {
                     BoatUnitStats BUS = gameObject.AddComponent<BoatUnitStats>();
-                    TransferData(i, RedAUI[indx], BUS, indx, true);
+                    TransferData(i, RedAUI[boat], BUS, boat, true);
                     RedUnits.Add(BUS);
 
                     tempMoraleR += BUS.Morale * BUS.quantity;
                 }
             }
 
-            for(int i = 0; i < BlueAUI[indx].types.Count; i++)
+            for(int i = 0; i < BlueAUI[boat].types.Count; i++)
             {
-                if(BlueAUI[indx].quantities[i] > 0)
+                if(BlueAUI[boat].quantities[i] > 0)
                 {
                     BoatUnitStats BUS = gameObject.AddComponent<BoatUnitStats>();
-                    TransferData(i, BlueAUI[indx], BUS, indx, false);
+                    TransferData(i, BlueAUI[boat], BUS, boat, false);
                     BlueUnits.Add(BUS);
 
                     tempMoraleB += BUS.Morale * BUS.quantity;
                 }
             }
 
-            RedMorale += tempMoraleR * RedAUI[indx].moraleMultiplier;
-            BlueMorale += tempMoraleB * BlueAUI[indx].moraleMultiplier;
+            RedMorale += tempMoraleR * RedAUI[boat].moraleMultiplier;
+            BlueMorale += tempMoraleB * BlueAUI[boat].moraleMultiplier;
         }
     }
 
@@ -171,11 +171,11 @@ public class SeaDamageCalculations : MonoBehaviour
         // match wins if names repeat.
         UnitStats us = ds.statList[0];
         
-        foreach(UnitStats i in ds.statList)
+        foreach(UnitStats unit in ds.statList)
         {
-            if(i.UnitName == aui.types[pos])
+            if(unit.UnitName == aui.types[pos])
             {
-                us = i;
+                us = unit;
             }
         }
 
