@@ -56,20 +56,20 @@ public class SeaDamageCalculations : MonoBehaviour
         phaseStats = ttsm.UStats;
         bphaseStats = ttsm.UStats1;
 
-        float tQuantities = 0;
+        float redShips = 0;
         // Only RedAUI[0].NumOfShips is summed, so element 0 holds the ship counts for all three
         // boat types.
         foreach(int i in RedAUI[0].NumOfShips)
         {
-            tQuantities += i;
+            redShips += i;
         }
 
-        float[] tB = new float[3];
+        float[] redTroopsPerBoat = new float[3];
         foreach(BoatUnitStats bus in RedUnits)
         {
-           // tB holds total troops per boat type, indexed by bus.boat, which is 0 to 2 because
-           // LoadData assigns the loop index as boat.
-           tB[bus.boat] += bus.quantity;
+           // redTroopsPerBoat holds total troops per boat type, indexed by bus.boat, which is 0 to 2
+           // because LoadData assigns the loop index as boat.
+           redTroopsPerBoat[bus.boat] += bus.quantity;
         }
 
         foreach(BoatUnitStats bus in RedUnits)
@@ -80,7 +80,7 @@ public class SeaDamageCalculations : MonoBehaviour
                 // the unit's share of troops on that boat type; for example 2 of 5 ships and 300
                 // of 600 troops gives 0.4 * 0.5 = 0.2. The shares of all units sum to 1 when every
                 // loaded boat type has ships.
-                bus.DamageProportion = (RedAUI[0].NumOfShips[bus.boat] / tQuantities) * (bus.quantity / tB[bus.boat]);
+                bus.DamageProportion = (RedAUI[0].NumOfShips[bus.boat] / redShips) * (bus.quantity / redTroopsPerBoat[bus.boat]);
             }
             else
             {
@@ -91,16 +91,16 @@ public class SeaDamageCalculations : MonoBehaviour
             
         }
 
-        int tBQuantities = 0;
+        int blueShips = 0;
         foreach(int i in BlueAUI[0].NumOfShips)
         {
-            tBQuantities += i;
+            blueShips += i;
         }
 
-        float[] tBB = new float[3];
+        float[] blueTroopsPerBoat = new float[3];
         foreach(BoatUnitStats bus in BlueUnits)
         {
-            tBB[bus.boat] += bus.quantity;
+            blueTroopsPerBoat[bus.boat] += bus.quantity;
         }
 
         foreach(BoatUnitStats bus in BlueUnits)
@@ -109,7 +109,7 @@ public class SeaDamageCalculations : MonoBehaviour
             {
                 // The cast to float keeps this from being integer division, which would round
                 // every share below one ship total to zero.
-                bus.DamageProportion = (BlueAUI[0].NumOfShips[bus.boat] / (float)tBQuantities) * (bus.quantity / tBB[bus.boat]);
+                bus.DamageProportion = (BlueAUI[0].NumOfShips[bus.boat] / (float)blueShips) * (bus.quantity / blueTroopsPerBoat[bus.boat]);
             }
             else
             {
